@@ -1,0 +1,418 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace HardwareInfo
+{
+    internal sealed partial class CodeWriters
+    {
+        private sealed partial class OperatorHelpers
+        {
+            /// <summary>
+            /// Despite its name, this returns the inverse of value modulo modulus via the extended
+            /// Euclidean algorithm. It throws ArithmeticException when value and modulus are not
+            /// coprime.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public static BigNumber ModularPower(BigNumber value, BigNumber modulus)
+            {
+                // A one-digit modulus goes to the single-digit routine, so the loop below only
+                // ever runs on multi-digit moduli.
+                if (modulus.Length == 1u)
+                {
+                    return (BigNumber)ModularPowerDigit(value, modulus.Digits[0]);
+                }
+                // Only the last two Bezout coefficients are kept. They are rotated each round, and
+                // coefficients[1] starts at 1 so the first real update builds on the identity.
+                BigNumber[] coefficients = new BigNumber[2];
+                coefficients[0] = (BigNumber)BoxInt(0);
+                coefficients[1] = (BigNumber)1;
+                // quotients and remainders are two-slot windows: slot 1 holds the newest division,
+                // slot 0 the one before it.
+                BigNumber[] quotients = new BigNumber[2];
+                BigNumber[] remainders = new BigNumber[2];
+                remainders[0] = (BigNumber)BoxInt(0);
+                remainders[1] = (BigNumber)0;
+                int step = 0;
+                BigNumber dividend = modulus;
+                BigNumber divisor = value;
+                Evaluator evaluator = new Evaluator(modulus);
+                // The loop stops when a division leaves remainder zero. At that point
+                // remainders[0] holds the last non-zero remainder, which is the gcd.
+                while (divisor != 0u)
+                {
+                    // Coefficient updates lag one round behind the divisions, because each one
+                    // needs the quotient from two divisions back (quotients[0]). The first two
+                    // rounds only fill the windows.
+                    if (step > 1)
+                    {
+                        // The evaluator is built on modulus, so coefficients are folded through it
+                        // at each step rather than growing without bound.
+                        BigNumber next = (BigNumber)EvaluateStep(evaluator, coefficients[0], Multiply(coefficients[1], quotients[0]));
+                        coefficients[0] = coefficients[1];
+                        coefficients[1] = next;
+                    }
+                    // division[0] is the quotient and division[1] the remainder. The divisor
+                    // becomes the next dividend, as in plain Euclid.
+                    BigNumber[] division = DivideWithRemainder(dividend, divisor);
+                    quotients[0] = quotients[1];
+                    quotients[1] = division[0];
+                    remainders[0] = remainders[1];
+                    remainders[1] = division[1];
+                    dividend = divisor;
+                    divisor = division[1];
+                    step++;
+                }
+                // A gcd other than 1 means no inverse exists. For example, value 4 with modulus 6
+                // has gcd 2 and lands here.
+                if (remainders[0] != 1u)
+                {
+                    throw new ArithmeticException((string)GetResourceString(2350));
+                }
+                // One more update is needed, since the last coefficient step was deferred when the
+                // loop exited.
+                return (BigNumber)EvaluateStep(evaluator, coefficients[0], Multiply(coefficients[1], quotients[0]));
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public OperatorHelpers()
+            {
+                App.Bootstrap.Startup.Initialize();
+                InitializeInstance(this);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            static OperatorHelpers()
+            {
+                AppInitializer.Loader.Start();
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static void ReleaseOperand(object operand)
+            {
+                ((BigNumber)operand).Release();
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static bool AlwaysTrue()
+            {
+                return true;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static bool AlwaysFalse()
+            {
+                return false;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object BoxUInt(uint value)
+            {
+                return (BigNumber)value;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static ComparisonResult CompareOperands(object left, object right)
+            {
+                return Compare((BigNumber)left, (BigNumber)right);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object BoxInt(int value)
+            {
+                return (BigNumber)value;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object ApplyUnsigned(object left, uint right)
+            {
+                return ApplyUnsignedCore((BigNumber)left, right);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object ShiftLeft(object value, int count)
+            {
+                return (BigNumber)value << count;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object ShiftRight(object value, int count)
+            {
+                return (BigNumber)value >> count;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object Remainder(object left, object right)
+            {
+                return (BigNumber)left % (BigNumber)right;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static bool EqualsUnsigned(object left, uint right)
+            {
+                return (BigNumber)left == right;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static uint RemainderUnsigned(object left, uint right)
+            {
+                return (BigNumber)left % right;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object Multiply(object left, object right)
+            {
+                return (BigNumber)left * (BigNumber)right;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object EvaluateStep(object evaluator, object left, object right)
+            {
+                return ((Evaluator)evaluator).Evaluate((BigNumber)left, (BigNumber)right);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object GetResourceString(int id)
+            {
+                return StringTable.Literals.GetString(id);
+            }
+        }
+
+        /// <summary>
+        /// Reads adapter hardware addresses through GetAdaptersInfo. Every failure is swallowed, so
+        /// callers get an empty result instead of an exception.
+        /// </summary>
+        internal class AdapterInfoReader
+        {
+            /// <summary>
+            /// bufferLength is in/out. On input it is the buffer size, and on overflow the API
+            /// writes the size it needs.
+            /// </summary>
+            [DllImport("iphlpapi.dll", CharSet = CharSet.Ansi)]
+            public static extern int GetAdaptersInfo(IntPtr adapterInfo, ref long bufferLength);
+
+            /// <summary>
+            /// Returns only the first adapter's address, or an empty string if the call fails or
+            /// throws.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static string GetAdapterAddress()
+            {
+                string address = string.Empty;
+                try
+                {
+                    // The buffer starts at one structure's size, enough for a single adapter.
+                    // Machines with more adapters take the retry path below.
+                    long size = Marshal.SizeOf(typeof(IpAdapterInfo));
+                    IntPtr buffer = AllocateHGlobal(new IntPtr(size));
+                    int result = GetAdaptersInfo(buffer, ref size);
+                    // 111 is ERROR_BUFFER_OVERFLOW. size now holds the needed length, so one
+                    // resize and a second call follow. Any other non-zero result skips reading.
+                    if (result == 111)
+                    {
+                        buffer = Marshal.ReAllocHGlobal(buffer, new IntPtr(size));
+                        result = GetAdaptersInfo(buffer, ref size);
+                    }
+                    if (result != 0)
+                    {
+                        FreeMemory(buffer);
+                    }
+                    else
+                    {
+                        // Only the head of the linked list is read, so further adapters are
+                        // ignored here.
+                        IpAdapterInfo info = (IpAdapterInfo)Marshal.PtrToStructure(buffer, typeof(IpAdapterInfo));
+                        // Only the first AddressLength bytes are meaningful. Each byte is
+                        // formatted with the same table format string, and the results are joined
+                        // with no separator.
+                        for (int i = 0; i < info.AddressLength; i++)
+                        {
+                            address = (string)ConcatStrings(address, info.Address[i].ToString((string)GetString2(996)));
+                        }
+                        FreeMemory(buffer);
+                    }
+                }
+                catch
+                {
+                }
+                return address;
+            }
+
+            /// <summary>
+            /// Returns one address string per adapter, in the order the API links them. The array
+            /// is empty on failure, and an adapter with a zero-length address adds an empty string.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static string[] GetAdapterAddresses()
+            {
+                List<string> list = new List<string>();
+                try
+                {
+                    long size = Marshal.SizeOf(typeof(IpAdapterInfo));
+                    IntPtr buffer = Marshal.AllocHGlobal(new IntPtr(size));
+                    // This uses the same two-call sizing as GetAdapterAddress, with the overflow
+                    // code 111 handled once.
+                    int result = GetAdaptersInfo(buffer, ref size);
+                    if (result == 111)
+                    {
+                        buffer = Marshal.ReAllocHGlobal(buffer, new IntPtr(size));
+                        result = GetAdaptersInfo(buffer, ref size);
+                    }
+                    if (result != 0)
+                    {
+                        FreeMemory(buffer);
+                    }
+                    else
+                    {
+                        // current walks the list inside the single buffer, so only buffer itself
+                        // is freed afterwards, never the Next pointers.
+                        IntPtr current = buffer;
+                        // do/while is used because a success result guarantees at least one entry
+                        // at the buffer start.
+                        do
+                        {
+                            string item = string.Empty;
+                            IpAdapterInfo info = (IpAdapterInfo)PtrToStructure(current, typeof(IpAdapterInfo));
+                            for (int i = 0; i < info.AddressLength; i++)
+                            {
+                                item = (string)ConcatStrings(item, info.Address[i].ToString(StringTable.Literals.GetString(996)));
+                            }
+                            list.Add(item);
+                            // The list ends at a null Next pointer.
+                            current = info.Next;
+                        }
+                        while (NotEqualPointers(current, IntPtr.Zero));
+                        // The buffer is freed only after the walk, since every Next pointer points
+                        // into it.
+                        Marshal.FreeHGlobal(buffer);
+                    }
+                }
+                catch
+                {
+                }
+                // If an exception occurs mid-walk, the adapters already read are still returned.
+                return (string[])ToArrayList(list);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public AdapterInfoReader()
+            {
+                InitializeInterop();
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            static AdapterInfoReader()
+            {
+                InitializeStatics();
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static RuntimeTypeHandle GetTypeHandle(int token)
+            {
+                return App.Metadata.MetadataResolver.GetTypeHandleFromToken(token);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static Type GetTypeFromHandle(RuntimeTypeHandle handle)
+            {
+                return Type.GetTypeFromHandle(handle);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static IntPtr AllocateHGlobal(IntPtr size)
+            {
+                return Marshal.AllocHGlobal(size);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object GetString2(int id)
+            {
+                return StringTable.Literals.GetString(id);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object ConcatStrings(object first, object second)
+            {
+                return string.Concat((string)first, (string)second);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static void FreeMemory(IntPtr memory)
+            {
+                Marshal.FreeHGlobal(memory);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static bool StringEquals(object first, object second)
+            {
+                return (string)first == (string)second;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static bool ReturnTrue()
+            {
+                return true;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static bool ReturnFalse()
+            {
+                return false;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object PtrToStructure(IntPtr pointer, Type type)
+            {
+                return Marshal.PtrToStructure(pointer, type);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static bool NotEqualPointers(IntPtr first, IntPtr second)
+            {
+                return first != second;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object ToArrayList(object list)
+            {
+                return ((List<string>)list).ToArray();
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static void InitializeInterop()
+            {
+                App.Bootstrap.Startup.Initialize();
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static void InitializeStatics()
+            {
+                AppInitializer.Loader.Start();
+            }
+        }
+
+        internal partial class DiskDeviceControl
+        {
+            [DllImport("kernel32.dll")]
+            private static extern IntPtr CreateFile(string fileName,
+                                                    uint desiredAccess,
+                                                    int shareMode,
+                                                    IntPtr securityAttributes,
+                                                    int creationDisposition,
+                                                    int flagsAndAttributes,
+                                                    IntPtr templateFile);
+
+            [DllImport("kernel32.dll")]
+            private static extern bool CloseHandle(IntPtr handle);
+
+            /// <summary>
+            /// SetLastError lets callers read the Win32 error through Marshal.GetLastWin32Error
+            /// when this returns false. The other two imports lack it, so their errors cannot be
+            /// read that way.
+            /// </summary>
+            [DllImport("kernel32.dll", SetLastError = true)]
+            internal static extern bool DeviceIoControl(IntPtr device, uint controlCode, IntPtr inBuffer, uint inBufferSize, [Out] IntPtr outBuffer, uint outBufferSize, ref uint bytesReturned, IntPtr overlapped);
+        }
+    }
+}

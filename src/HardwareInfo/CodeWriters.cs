@@ -1,0 +1,481 @@
+using System;
+using System.Collections;
+using System.Management;
+using System.Runtime.CompilerServices;
+
+namespace HardwareInfo
+{
+    internal sealed partial class CodeWriters
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string GetPhysicalDiskSerial()
+        {
+            if (CachedFlag03)
+            {
+                return CachedText03;
+            }
+            // The flag is set before any query runs, so a failing or slow lookup is attempted only
+            // once per process and later calls return the cached text.
+            CachedFlag03 = true;
+            try
+            {
+                // Collects the names of drives whose own serial is unusable, so the second query
+                // can look them up.
+                ArrayList pendingNames = new ArrayList();
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher((string)LookupString(1192));
+                ManagementObjectCollection.ManagementObjectEnumerator drives = (ManagementObjectCollection.ManagementObjectEnumerator)GetCollectionEnumerator(GetWmiObjects(searcher));
+                try
+                {
+                    while (MoveNextItem(drives))
+                    {
+                        ManagementObject drive = (ManagementObject)GetCurrentItem(drives);
+                        // Drives missing either property are skipped before ToString is called on
+                        // them, which would otherwise throw.
+                        if (GetManagementItem(drive, StringTable.Literals.GetString(1254)) == null || GetManagementItem(drive, StringTable.Literals.GetString(1140)) == null)
+                        {
+                            continue;
+                        }
+                        // Drives whose property equals either of the two excluded values are
+                        // skipped.
+                        if (!AreNotEqual(GetManagementItem(drive, LookupString(1140)).ToString(), StringTable.Literals.GetString(1170)))
+                        {
+                            continue;
+                        }
+                        if (!AreNotEqual(drive[(string)LookupString(1140)].ToString(), LookupString(1180)))
+                        {
+                            continue;
+                        }
+                        // The media property may be absent, so it is checked for null before
+                        // comparing.
+                        object mediaKind = GetManagementItem(drive, LookupString(1096));
+                        if (mediaKind != null && mediaKind.ToString() == (string)LookupString(1274))
+                        {
+                            continue;
+                        }
+
+                        object serial = GetManagementItem(drive, StringTable.Literals.GetString(1308));
+                        // A serial that is blank after trimming, or that starts with character 31,
+                        // counts as unusable.
+                        if (serial == null
+                            || AreEqual(serial.ToString().Trim(), string.Empty)
+                            || GetCharAt(serial.ToString(), 0) == Convert.ToChar(31))
+                        {
+                            // Serial not usable here; look it up in the second query by name.
+                            pendingNames.Add(GetManagementItem(drive, LookupString(1254)).ToString());
+                            continue;
+                        }
+                        // The first drive with a usable serial wins, and its trimmed value is
+                        // cached and returned.
+                        CachedText03 = (string)TrimText(serial.ToString());
+                        return CachedText03;
+                    }
+                }
+                finally
+                {
+                    // The enumerator holds WMI resources, so it is disposed even when the loop
+                    // returns early.
+                    if (drives != null)
+                    {
+                        DisposeObject(drives);
+                    }
+                }
+
+                // The second query runs only when no drive in the first query had a usable serial.
+                searcher = new ManagementObjectSearcher((string)LookupString(1336));
+                ManagementObjectCollection media = (ManagementObjectCollection)GetWmiObjects(searcher);
+                IEnumerator names = (IEnumerator)GetListEnumerator(pendingNames);
+                try
+                {
+                    // Names are tried in the order collected, and the first usable serial found
+                    // across all of them is returned.
+                    while (MoveNextListItem(names))
+                    {
+                        string name = (string)GetCurrentListItem(names);
+                        // A fresh enumerator is taken for each name because a used one cannot be
+                        // rewound.
+                        ManagementObjectCollection.ManagementObjectEnumerator entries = (ManagementObjectCollection.ManagementObjectEnumerator)GetCollectionEnumerator(media);
+                        try
+                        {
+                            while (entries.MoveNext())
+                            {
+                                ManagementObject entry = (ManagementObject)GetCurrentItem(entries);
+                                if (GetManagementItem(entry, LookupString(1406)) == null)
+                                {
+                                    continue;
+                                }
+                                // Only entries whose name property matches the pending drive name
+                                // are considered.
+                                if (!AreEqual(GetManagementItem(entry, StringTable.Literals.GetString(1406)).ToString(), name))
+                                {
+                                    continue;
+                                }
+                                if (entry[(string)LookupString(1308)] == null)
+                                {
+                                    continue;
+                                }
+                                object serial = GetManagementItem(entry, LookupString(1308));
+                                if (serial == null
+                                    || AreEqual(serial.ToString(), string.Empty)
+                                    || GetCharAt(serial.ToString(), 0) == Convert.ToChar(31))
+                                {
+                                    // An unusable serial on the matching entry ends the search for
+                                    // this name, and the next pending name is tried.
+                                    break;
+                                }
+                                // The trimmed serial also has one substring removed before it is
+                                // cached.
+                                CachedText03 = serial.ToString().Trim().Replace((string)LookupString(320), "");
+                                return CachedText03;
+                            }
+                        }
+                        finally
+                        {
+                            if (entries != null)
+                            {
+                                ((IDisposable)entries).Dispose();
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    IDisposable disposable = names as IDisposable;
+                    if (disposable != null)
+                    {
+                        disposable.Dispose();
+                    }
+                }
+            }
+            catch
+            {
+                // Any WMI failure caches an empty text, so later calls return "" without querying
+                // again.
+                CachedText03 = "";
+            }
+            return "";
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string GetMachineGuid()
+        {
+            // Unlike the WMI readers, the work here is delegated and only its failure is handled
+            // here.
+            if (!CachedFlag04)
+            {
+                CachedFlag04 = true;
+                try
+                {
+                    CachedText04 = DiskDeviceControl.xrNwRDYNIJ();
+                }
+                catch
+                {
+                    // An exception caches a fixed fallback text from the string table in place of
+                    // an empty one.
+                    CachedText04 = StringTable.Literals.GetString(1416);
+                }
+            }
+            return CachedText04;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string GetBiosSerial()
+        {
+            if (CachedFlag05)
+            {
+                return CachedText05;
+            }
+            // The flag is set first, so a failure is not retried on later calls.
+            CachedFlag05 = true;
+            try
+            {
+                // Every drive that passes the filters is collected here, whatever its own serial
+                // holds.
+                ArrayList names = new ArrayList();
+                ManagementObjectCollection.ManagementObjectEnumerator drives = (ManagementObjectCollection.ManagementObjectEnumerator)GetCollectionEnumerator(GetSearchResults(new ManagementObjectSearcher((string)LookupString(1192))));
+                try
+                {
+                    while (MoveNextItem(drives))
+                    {
+                        ManagementObject drive = (ManagementObject)GetCurrentItem(drives);
+                        // Both properties must exist before their values are compared or
+                        // converted.
+                        if (GetManagementItem(drive, LookupString(1254)) == null)
+                        {
+                            continue;
+                        }
+                        if (GetManagementItem(drive, LookupString(1140)) == null)
+                        {
+                            continue;
+                        }
+                        if (!AreNotEqual(GetManagementItem(drive, LookupString(1140)).ToString(), LookupString(1170)))
+                        {
+                            continue;
+                        }
+                        if (!AreNotEqual(GetManagementItem(drive, LookupString(1140)).ToString(), StringTable.Literals.GetString(1180)))
+                        {
+                            continue;
+                        }
+                        AddToList(names, GetManagementItem(drive, StringTable.Literals.GetString(1254)).ToString());
+                    }
+                }
+                finally
+                {
+                    if (drives != null)
+                    {
+                        DisposeObject(drives);
+                    }
+                }
+
+                // All collected names are looked up in this second query, and the first usable
+                // serial found is returned.
+                ManagementObjectCollection media = (ManagementObjectCollection)GetSearchResults(new ManagementObjectSearcher((string)LookupString(1336)));
+                IEnumerator nameEnumerator = (IEnumerator)GetListEnumerator(names);
+                try
+                {
+                    while (nameEnumerator.MoveNext())
+                    {
+                        string name = (string)nameEnumerator.Current;
+                        // The enumerator is re-created per name because the collection has to be
+                        // walked again from the start.
+                        ManagementObjectCollection.ManagementObjectEnumerator entries = (ManagementObjectCollection.ManagementObjectEnumerator)GetCollectionEnumerator(media);
+                        try
+                        {
+                            while (entries.MoveNext())
+                            {
+                                ManagementObject entry = (ManagementObject)entries.Current;
+                                if (entry[(string)LookupString(1406)] == null)
+                                {
+                                    continue;
+                                }
+                                if (!(GetManagementItem(entry, StringTable.Literals.GetString(1406)).ToString() == name))
+                                {
+                                    continue;
+                                }
+                                if (GetManagementItem(entry, StringTable.Literals.GetString(1308)) == null)
+                                {
+                                    continue;
+                                }
+                                object serial = GetManagementItem(entry, LookupString(1308));
+                                // An empty serial, or one starting with character 31, ends the
+                                // search for this name.
+                                if (serial == null
+                                    || AreEqual(serial.ToString(), string.Empty)
+                                    || serial.ToString()[0] == ToCharFromInt(31))
+                                {
+                                    break;
+                                }
+                                // The trimmed serial is cached, so later calls skip both queries.
+                                CachedText05 = (string)TrimText(serial.ToString());
+                                return CachedText05;
+                            }
+                        }
+                        finally
+                        {
+                            if (entries != null)
+                            {
+                                DisposeObject(entries);
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    // The list enumerator may not implement IDisposable, so it is disposed only
+                    // when it does.
+                    IDisposable disposable = nameEnumerator as IDisposable;
+                    if (disposable != null)
+                    {
+                        DisposeObject(disposable);
+                    }
+                }
+            }
+            catch
+            {
+                // A failure caches an empty text, and the method returns "" in every path that
+                // finds no serial.
+                CachedText05 = "";
+            }
+            return "";
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string GetBaseBoardSerial()
+        {
+            // The flag is set only after the attempt, even when the attempt throws.
+            if (!CachedFlag06)
+            {
+                try
+                {
+                    string serial = string.Empty;
+                    ManagementClass source = new ManagementClass((string)LookupString(908));
+                    ManagementObjectCollection instances = (ManagementObjectCollection)GetManagementInstances(source);
+                    ManagementObjectCollection.ManagementObjectEnumerator items = (ManagementObjectCollection.ManagementObjectEnumerator)GetCollectionEnumerator(instances);
+                    try
+                    {
+                        while (MoveNextItem(items))
+                        {
+                            ManagementObject item = (ManagementObject)items.Current;
+                            // Once a value has been found, the remaining items are skipped.
+                            if (serial != string.Empty)
+                            {
+                                continue;
+                            }
+                            // Reading the property can throw for an item where it is missing or
+                            // null, and the error is ignored so the next item can be tried.
+                            try
+                            {
+                                serial = ((PropertyData)GetPropertyData(item.Properties, LookupString(964))).Value.ToString();
+                                // A non-empty value ends the loop, and an empty one is reset so
+                                // the next item is tried.
+                                if (GetLength(serial) != 0)
+                                {
+                                    break;
+                                }
+                                serial = string.Empty;
+                            }
+                            catch
+                            {
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        if (items != null)
+                        {
+                            DisposeObject(items);
+                        }
+                    }
+                    // This field is assigned only when the query succeeds, and it keeps its
+                    // previous value when an exception is thrown.
+                    pilbb98LYR = serial;
+                }
+                catch
+                {
+                }
+                CachedFlag06 = true;
+            }
+            return pilbb98LYR;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string GetProcessorId()
+        {
+            // The result is cached with the flag set after assignment, so a failed lookup stores
+            // an empty text and is not retried.
+            if (!CachedFlag07)
+            {
+                string processorId = string.Empty;
+                try
+                {
+                    if (AreEqual(processorId, string.Empty))
+                    {
+                        ManagementClass source = new ManagementClass((string)LookupString(1450));
+                        ManagementObjectCollection instances = (ManagementObjectCollection)GetManagementInstances(source);
+                        ManagementObjectCollection.ManagementObjectEnumerator items = (ManagementObjectCollection.ManagementObjectEnumerator)GetCollectionEnumerator(instances);
+                        try
+                        {
+                            while (MoveNextItem(items))
+                            {
+                                ManagementObject item = (ManagementObject)GetCurrentItem(items);
+                                if (!AreEqual(processorId, string.Empty))
+                                {
+                                    continue;
+                                }
+                                // A missing or null property throws here, and the error is
+                                // swallowed so the next instance is tried.
+                                try
+                                {
+                                    processorId = item.Properties[(string)LookupString(1308)].Value.ToString();
+                                    // The first non-empty value is kept, and an empty one leaves
+                                    // processorId empty so the loop continues.
+                                    if (processorId.Length != 0)
+                                    {
+                                        break;
+                                    }
+                                    processorId = string.Empty;
+                                }
+                                catch
+                                {
+                                }
+                            }
+                        }
+                        finally
+                        {
+                            if (items != null)
+                            {
+                                DisposeObject(items);
+                            }
+                        }
+                    }
+                }
+                catch
+                {
+                }
+                // An empty text is cached when no instance gave a value or the query threw.
+                CachedText07 = processorId;
+                CachedFlag07 = true;
+            }
+            return CachedText07;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string GetSystemUuid()
+        {
+            // The flag is set after the attempt, so a failed query is not repeated and returns
+            // whatever CachedText08 holds.
+            if (!CachedFlag08)
+            {
+                try
+                {
+                    string uuid = string.Empty;
+                    ManagementClass source = new ManagementClass((string)LookupString(1492));
+                    ManagementObjectCollection instances = (ManagementObjectCollection)GetManagementInstances(source);
+                    ManagementObjectCollection.ManagementObjectEnumerator items = (ManagementObjectCollection.ManagementObjectEnumerator)GetCollectionEnumerator(instances);
+                    try
+                    {
+                        while (MoveNextItem(items))
+                        {
+                            ManagementObject item = (ManagementObject)GetCurrentItem(items);
+                            // The loop stops once a value has been taken from one item.
+                            if (!AreEqual(uuid, string.Empty))
+                            {
+                                break;
+                            }
+                            try
+                            {
+                                // Only items whose boolean property is present and true, and whose
+                                // value property is non-null, are used.
+                                if (GetManagementItem(item, LookupString(1562)) != null
+                                    && (bool)item[(string)LookupString(1562)]
+                                    && item[(string)LookupString(1584)] != null)
+                                {
+                                    uuid = item[(string)LookupString(1584)].ToString();
+                                    // One substring is removed from the value before it is cached.
+                                    uuid = (string)ReplaceText(uuid, LookupString(1608), "");
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        if (items != null)
+                        {
+                            DisposeObject(items);
+                        }
+                    }
+                    // An empty text is cached when no item qualified, and this line is skipped
+                    // when the query itself throws.
+                    CachedText08 = uuid;
+                }
+                catch
+                {
+                }
+                CachedFlag08 = true;
+            }
+            return CachedText08;
+        }
+    }
+}
