@@ -177,6 +177,63 @@ namespace HardwareInfo
             {
                 return StringTable.Literals.GetString(id);
             }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static ComparisonResult Compare(BigNumber left, BigNumber right)
+            {
+                return (ComparisonResult)left.Value.CompareTo(right.Value);
+            }
+
+            /// <summary>
+            /// Returns the quotient in slot 0 and the remainder in slot 1.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static BigNumber[] DivideWithRemainder(BigNumber dividend, BigNumber divisor)
+            {
+                System.Numerics.BigInteger remainder;
+                System.Numerics.BigInteger quotient = System.Numerics.BigInteger.DivRem(dividend.Value, divisor.Value, out remainder);
+                return new BigNumber[] { BigNumber.FromValue(quotient), BigNumber.FromValue(remainder) };
+            }
+
+            /// <summary>
+            /// The inverse of value modulo a one-word modulus, by the same extended Euclid as
+            /// ModularPower; throws ArithmeticException when the two are not coprime.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static BigNumber ModularPowerDigit(BigNumber value, uint modulus)
+            {
+                long previous = 0, current = 1;
+                long dividend = modulus, divisor = value % modulus;
+                while (divisor != 0)
+                {
+                    long quotient = dividend / divisor;
+                    long next = previous - quotient * current;
+                    previous = current;
+                    current = next;
+                    next = dividend - quotient * divisor;
+                    dividend = divisor;
+                    divisor = next;
+                }
+                if (dividend != 1)
+                {
+                    throw new ArithmeticException((string)GetResourceString(2350));
+                }
+                return (BigNumber)(uint)(previous < 0 ? previous + modulus : previous);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static BigNumber ApplyUnsignedCore(BigNumber left, uint right)
+            {
+                return left * (BigNumber)right;
+            }
+
+            /// <summary>
+            /// The instance holds no state of its own, so there is nothing further to set up.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static void InitializeInstance(OperatorHelpers instance)
+            {
+            }
         }
 
         /// <summary>
@@ -392,8 +449,64 @@ namespace HardwareInfo
             }
         }
 
+        /// <summary>
+        /// The leading fields of the Win32 IP_ADAPTER_INFO record, up to the address that is read;
+        /// GetAdaptersInfo's overflow answer sizes the buffer for the whole list.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+        internal struct IpAdapterInfo
+        {
+            public IntPtr Next;
+            public int ComboIndex;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+            public string AdapterName;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 132)]
+            public string Description;
+            public uint AddressLength;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+            public byte[] Address;
+        }
+
         internal partial class DiskDeviceControl
         {
+            /// <summary>
+            /// The serial number of the first physical drive, read with
+            /// IOCTL_STORAGE_QUERY_PROPERTY; "" when the drive gives none.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static string xrNwRDYNIJ()
+            {
+                // No access rights are needed for this query; the share mode is read and write,
+                // and 3 is OPEN_EXISTING.
+                IntPtr device = CreateFile(@"\\.\PhysicalDrive0", 0, 3, IntPtr.Zero, 3, 0, IntPtr.Zero);
+                if (device == new IntPtr(-1))
+                {
+                    return "";
+                }
+                // STORAGE_PROPERTY_QUERY for StorageDeviceProperty with PropertyStandardQuery is
+                // twelve zero bytes.
+                IntPtr query = Marshal.AllocHGlobal(12);
+                IntPtr descriptor = Marshal.AllocHGlobal(1024);
+                try
+                {
+                    Marshal.Copy(new byte[12], 0, query, 12);
+                    uint returned = 0;
+                    if (!DeviceIoControl(device, 0x2D1400, query, 12, descriptor, 1024, ref returned, IntPtr.Zero))
+                    {
+                        return "";
+                    }
+                    // SerialNumberOffset of STORAGE_DEVICE_DESCRIPTOR.
+                    int offset = Marshal.ReadInt32(descriptor, 20);
+                    return offset == 0 ? "" : Marshal.PtrToStringAnsi(new IntPtr(descriptor.ToInt64() + offset)).Trim();
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(query);
+                    Marshal.FreeHGlobal(descriptor);
+                    CloseHandle(device);
+                }
+            }
+
             [DllImport("kernel32.dll")]
             private static extern IntPtr CreateFile(string fileName,
                                                     uint desiredAccess,

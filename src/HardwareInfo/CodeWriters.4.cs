@@ -147,12 +147,12 @@ namespace HardwareInfo
 
 			public int LineNumber
 			{
-				get { return lineReader != null ? GetReaderColumn(lineReader) : 0; }
+				get { return lineReader != null ? lineReader.GetLineNumber() : 0; }
 			}
 
 			public int ColumnNumber
 			{
-				get { return lineReader != null ? lineReader.GetLineNumber() : 0; }
+				get { return lineReader != null ? GetReaderColumn(lineReader) : 0; }
 			}
 
 			public override string Message
@@ -162,12 +162,12 @@ namespace HardwareInfo
 					// Without an attached reader there is no position to report, so the message
 					// carries no line or column.
 					if (lineReader == null)
-						return (string)GetExceptionMessage(this);
+						return base.Message;
 
 					return string.Format(
 						CultureInfo.InvariantCulture,
 						"{0} (line {1}, column {2})",
-						base.Message, ColumnNumber, LineNumber);
+						base.Message, LineNumber, ColumnNumber);
 				}
 			}
 

@@ -12,7 +12,9 @@ namespace HardwareInfo
 	{
 		internal partial class CustomRsa : RSA
 		{
-			static byte[] digestInfoPrefix;
+			// The PKCS#1 DigestInfo header for MD5, with the NULL tag at offset 13 zeroed as the
+			// check zeroes it in the block.
+			static byte[] digestInfoPrefix = { 0x30, 0x20, 0x30, 0x0C, 0x06, 0x08, 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x02, 0x00, 0x05, 0x00, 0x04, 0x10 };
 
 			int keySizeBytes;
 
@@ -252,6 +254,68 @@ namespace HardwareInfo
 			protected override void Dispose(bool disposing)
 			{
 				privateExponent = (inverseQ = (primeExponentQ = (primeExponentP = (primeQ = (primeP = (publicExponent = (modulus = null)))))));
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static XmlNodeType MoveToContent(XmlTextReader reader)
+			{
+				return reader.MoveToContent();
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static object GetNodeName(XmlTextReader reader)
+			{
+				return reader.Name;
+			}
+
+			/// <summary>
+			/// Reads the element's base64 text into the target when the element has the given name.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static bool TryReadKeyElement(XmlTextReader reader, string name, string elementName, ref BigNumber target)
+			{
+				if (name != elementName)
+				{
+					return false;
+				}
+				target = new BigNumber(Convert.FromBase64String(reader.ReadElementString()));
+				return true;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static void AdvanceReader(XmlTextReader reader)
+			{
+				reader.Read();
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static object ModPow(object value, object exponent, object modulus)
+			{
+				return ((BigNumber)value).ModPow((BigNumber)exponent, (BigNumber)modulus);
+			}
+
+			/// <summary>
+			/// Left-pads the bytes with zeros to the given length.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static byte[] PadToLength(byte[] data, int length)
+			{
+				byte[] result = new byte[length];
+				Buffer.BlockCopy(data, 0, result, length - data.Length, data.Length);
+				return result;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static bool BytesEqual(byte[] first, int firstOffset, byte[] second, int secondOffset, int count)
+			{
+				for (int i = 0; i < count; i++)
+				{
+					if (first[firstOffset + i] != second[secondOffset + i])
+					{
+						return false;
+					}
+				}
+				return true;
 			}
 		}
 

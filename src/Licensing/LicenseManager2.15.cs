@@ -14,5 +14,14 @@ namespace Licensing
             InitializeProtection();
             GenerateProjectKeys(this);
         }
+
+        /// <summary>
+        /// The project keys belong to the key provider of the protection runtime; this instance
+        /// keeps none of its own, so no key is made here.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void GenerateProjectKeys(LicenseManager2 instance)
+        {
+        }
     }
 }

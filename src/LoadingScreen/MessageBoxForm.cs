@@ -26,6 +26,11 @@ namespace LoadingScreen
 		public Color MessageBoxGradientEnd { get { return panel1.GetGradientEnd(); } set { panel1.SetGradientEnd(value); } }
 		public Color Gradient_End { get { return panel1.GetGradientEnd(); } set { panel1.SetGradientEnd(value); } }
 		
+		public MessageBoxForm()
+		{
+			InitializeComponent();
+		}
+		
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing && (components != null))
