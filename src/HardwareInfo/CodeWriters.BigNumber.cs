@@ -112,10 +112,6 @@ namespace HardwareInfo
 
             public static explicit operator BigNumber(int value)
             {
-                if (value < 0)
-                {
-                    throw new OverflowException();
-                }
                 return new BigNumber(value);
             }
 

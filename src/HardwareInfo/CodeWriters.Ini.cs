@@ -196,8 +196,8 @@ namespace HardwareInfo
                 string rest = text.Substring(separator + 1);
                 // A quoted value is taken as written between the quotes, separators included.
                 string unquoted = rest.TrimStart();
-                int quote = unquoted.IndexOf('"', 1);
-                if (this.quoted && unquoted.StartsWith("\"") && quote > 0)
+                int quote = unquoted.Length > 0 && unquoted[0] == '"' ? unquoted.IndexOf('"', 1) : -1;
+                if (this.quoted && quote > 0)
                 {
                     this.valueBuilder.Append(unquoted, 1, quote - 1);
                     this.ReadTrailingComment(unquoted.Substring(quote + 1));

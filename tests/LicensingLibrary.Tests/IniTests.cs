@@ -17,6 +17,7 @@ public class IniTests
         "\n" +
         "[second]\n" +
         "gamma = 3\n" +
+        "empty =\n" +
         "; about gamma\n" +
         "[first]\n" +
         "delta = 4\n" +
@@ -42,7 +43,7 @@ public class IniTests
         Assert.Equal(2, sections.Count);
         Assert.Equal("second", sections.GetAt(0).Name);
         Assert.Null(sections.GetAt(0).GetComment());
-        Assert.Equal(new[] { "Key:gamma=3;", "Comment:=;about gamma" }, Entries(sections.GetAt(0)));
+        Assert.Equal(new[] { "Key:gamma=3;", "Key:empty=;", "Comment:=;about gamma" }, Entries(sections.GetAt(0)));
         ReportSection first = sections.Find("first");
         Assert.Same(first, sections.GetAt(1));
         Assert.Null(first.GetComment());
@@ -86,8 +87,8 @@ public class IniTests
         ReportSection colon = new CompressedStream(new StringReader("[s]\nname: value ; note\nurl: http=x\n"), ReadMode.ColonPairs).Sections.GetAt(0);
         Assert.Equal(new[] { "Key:name= value ; note", "Key:url= http=x;" }, Entries(colon));
 
-        ReportSection quoted = new CompressedStream(new StringReader("[s]\nk = \" a ; b \" ; real\nplain = x ; y\n"), ReadMode.QuotedValues).Sections.GetAt(0);
-        Assert.Equal(new[] { "Key:k = a ; b ; real", "Key:plain = x ; y" }, Entries(quoted));
+        ReportSection quoted = new CompressedStream(new StringReader("[s]\nk = \" a ; b \" ; real\nplain = x ; y\nnone=\n"), ReadMode.QuotedValues).Sections.GetAt(0);
+        Assert.Equal(new[] { "Key:k = a ; b ; real", "Key:plain = x ; y", "Key:none=;" }, Entries(quoted));
 
         ReportSection standard = new CompressedStream(new StringReader("[s]\nk = \"a ; b\"\n"), ReadMode.Default).Sections.GetAt(0);
         Assert.Equal(new[] { "Key:k=\"a;b\"" }, Entries(standard));
