@@ -242,16 +242,16 @@ namespace HardwareInfo
             internal static void CopyChars(char[] source, int sourceIndex, char[] target, int targetIndex, int length) { Array.Copy(source, sourceIndex, target, targetIndex, length); }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void SuppressFinalization(object target) { GC.SuppressFinalize(target); }
+            internal static void SuppressFinalization(object target) { IndentingWriter.SuppressFinalizer(target); }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static int GetBuilderLength(object builder) { return ((StringBuilder)builder).Length; }
+            internal static int GetBuilderLength(object builder) { return IndentingWriter.GetBuilderLength(builder); }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static object RemoveFromBuilder(object builder, int startIndex, int length) { return ((StringBuilder)builder).Remove(startIndex, length); }
+            internal static object RemoveFromBuilder(object builder, int startIndex, int length) { return IndentingWriter.RemoveFromBuilder(builder, startIndex, length); }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static object GetResourceString(int id) { return StringTable.Literals.GetString(id); }
+            internal static object GetResourceString(int id) { return IniParseException.GetResourceString(id); }
         }
 
         internal partial class IndentingWriter
