@@ -17,8 +17,8 @@ namespace HardwareInfo
                     if (text.Length == 0)
                     {
                         text = string.Empty;
-                        ManagementClass managementClass = new ManagementClass(StringTable.Literals.GetString(1492));
-                        ManagementObjectCollection instances = managementClass.GetInstances();
+                        using (ManagementClass managementClass = new ManagementClass(StringTable.Literals.GetString(1492)))
+                        using (ManagementObjectCollection instances = managementClass.GetInstances())
                         foreach (ManagementObject item in instances)
                         {
                             // Once one adapter has supplied an address, the remaining instances
@@ -139,8 +139,8 @@ namespace HardwareInfo
             try
             {
                 string text = string.Empty;
-                ManagementClass managementClass = new ManagementClass(StringTable.Literals.GetString(860));
-                ManagementObjectCollection instances = managementClass.GetInstances();
+                using (ManagementClass managementClass = new ManagementClass(StringTable.Literals.GetString(860)))
+                using (ManagementObjectCollection instances = managementClass.GetInstances())
                 foreach (ManagementObject item in instances)
                 {
                     try
@@ -196,8 +196,8 @@ namespace HardwareInfo
             try
             {
                 string text = string.Empty;
-                ManagementClass managementClass = new ManagementClass(StringTable.Literals.GetString(860));
-                ManagementObjectCollection instances = managementClass.GetInstances();
+                using (ManagementClass managementClass = new ManagementClass(StringTable.Literals.GetString(860)))
+                using (ManagementObjectCollection instances = managementClass.GetInstances())
                 foreach (ManagementObject item in instances)
                 {
                     try
@@ -254,8 +254,8 @@ namespace HardwareInfo
             try
             {
                 string text = string.Empty;
-                ManagementClass managementClass = new ManagementClass(StringTable.Literals.GetString(860));
-                ManagementObjectCollection instances = managementClass.GetInstances();
+                using (ManagementClass managementClass = new ManagementClass(StringTable.Literals.GetString(860)))
+                using (ManagementObjectCollection instances = managementClass.GetInstances())
                 foreach (ManagementObject item in instances)
                 {
                     try

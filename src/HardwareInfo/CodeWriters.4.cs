@@ -64,9 +64,14 @@ namespace HardwareInfo
 				// StreamWriter creates the file or overwrites an existing one at this path.
 				var textWriter = new StreamWriter(path);
 
-				WriteTo(textWriter);
-
-				textWriter.Close();
+				try
+				{
+					WriteTo(textWriter);
+				}
+				finally
+				{
+					textWriter.Close();
+				}
 			}
 
 			void ParseLine(IniLineReader reader)
@@ -96,6 +101,10 @@ namespace HardwareInfo
 							break;
 
 						case IniTokenKind.Key:
+							// The format keeps no keys outside a section, as the writer also shows.
+							if (section == null)
+								throw new IniParseException("Key before any section", reader);
+
 							section.Set(reader.Name, reader.GetValueText(), reader.GetCommentText());
 							break;
 

@@ -53,35 +53,40 @@ namespace HardwareInfo
 					FallbackPath = ResolveRelativePath(file_path, FallbackPath);
 				}
 
-				if (compressed)
+				try
 				{
-					byte[] array = ExportCompressed();
+					if (compressed)
+					{
+						byte[] array = ExportCompressed();
 
-					// FileMode.Create overwrites an existing file, so older longer content cannot
-					// remain past the new bytes.
-					FileStream fs = new FileStream(file_path, FileMode.Create, FileAccess.ReadWrite);
-					try
-					{
-						fs.Write(array, 0, array.Length);
+						// FileMode.Create overwrites an existing file, so older longer content cannot
+						// remain past the new bytes.
+						FileStream fs = new FileStream(file_path, FileMode.Create, FileAccess.ReadWrite);
+						try
+						{
+							fs.Write(array, 0, array.Length);
+						}
+						finally
+						{
+							fs.Dispose();
+						}
 					}
-					finally
+					else
 					{
-						fs.Dispose();
+						CreateDocument(false, false).Save(file_path);
 					}
 				}
-				else
+				finally
 				{
-					CreateDocument(false, false).Save(file_path);
+					// Only the written file keeps the relative paths; the object gets its earlier
+					// paths back, even when the write fails.
+					CachePath2 = text;
+					ConfigPath = text2;
+					FallbackPath = text5;
+					ImportPath = text6;
+					BackupPath = text3;
+					SecondaryPath = text4;
 				}
-
-				// Only the written file keeps the relative paths; the object gets its earlier
-				// paths back.
-				CachePath2 = text;
-				ConfigPath = text2;
-				FallbackPath = text5;
-				ImportPath = text6;
-				BackupPath = text3;
-				SecondaryPath = text4;
 			}
 		}
 	}

@@ -255,7 +255,6 @@ namespace LoadingScreen
 				if (Height <= 0) return;
 				
 				Rectangle rect = new Rectangle(0, 0, Width, Height);
-				// The brush is not disposed, so each paint leaves a GDI+ object for the finaliser.
 				LinearGradientBrush linGrBrush = new LinearGradientBrush(rect, color1, color2, linearGradientMode);
 				
 				// A sigma bell with focus 0.7 peaks the end colour at 70% across and falls back
@@ -266,6 +265,7 @@ namespace LoadingScreen
 				}
 				
 				e.Graphics.FillRectangle(linGrBrush, rect);
+				linGrBrush.Dispose();
 			}
 		}
 	}

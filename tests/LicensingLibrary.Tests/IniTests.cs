@@ -138,6 +138,10 @@ public class IniTests
 
         e = Assert.Throws<IniParseException>(() => Read("[ok]\nno separator\n"));
         Assert.Equal(2, e.LineNumber);
+
+        // A key before any section header has no section to go to.
+        e = Assert.Throws<IniParseException>(() => Read("; top\nkey = v\n[s]\n"));
+        Assert.Equal(2, e.LineNumber);
         Assert.Equal("plain", new IniParseException("plain").Message);
     }
 
