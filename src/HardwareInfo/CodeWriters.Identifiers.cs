@@ -151,7 +151,7 @@ namespace HardwareInfo
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string IdentifierGroup(object text)
         {
-            byte[] hash = (byte[])BclWrappers.ComputeHashBytes(BclWrappers.ToByteArray(text ?? ""));
+            byte[] hash = (byte[])BclWrappers.TransformValue(text ?? "");
             return hash[0].ToString("X2") + hash[1].ToString("X2");
         }
 
