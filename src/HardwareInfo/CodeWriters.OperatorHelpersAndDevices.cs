@@ -474,7 +474,7 @@ namespace HardwareInfo
             /// IOCTL_STORAGE_QUERY_PROPERTY; "" when the drive gives none.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static string xrNwRDYNIJ()
+            internal static string ReadSerialNumber()
             {
                 // No access rights are needed for this query; the share mode is read and write,
                 // and 3 is OPEN_EXISTING.

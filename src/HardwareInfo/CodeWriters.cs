@@ -165,7 +165,7 @@ namespace HardwareInfo
                 CachedFlag04 = true;
                 try
                 {
-                    CachedText04 = DiskDeviceControl.xrNwRDYNIJ();
+                    CachedText04 = DiskDeviceControl.ReadSerialNumber();
                 }
                 catch
                 {
@@ -347,14 +347,14 @@ namespace HardwareInfo
                     }
                     // This field is assigned only when the query succeeds, and it keeps its
                     // previous value when an exception is thrown.
-                    pilbb98LYR = serial;
+                    CachedText06 = serial;
                 }
                 catch
                 {
                 }
                 CachedFlag06 = true;
             }
-            return pilbb98LYR;
+            return CachedText06;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
