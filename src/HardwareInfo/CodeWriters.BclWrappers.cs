@@ -47,7 +47,7 @@ namespace HardwareInfo
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static string BuildCodeOrderC(bool useFirst, bool useSecond, bool useThird, bool useFourth)
 			{
-				string text = CodeWriters.BuildSummaryText(useFirst, useSecond, useThird, useFourth);
+				string text = CodeWriters.BuildSourceText(useFirst, useSecond, useThird, useFourth);
 				// Unlike order A, the trailing bytes here are a SHA-256 hash of the summary text
 				// rather than its raw bytes.
 				byte[] hashBytes = CodeWriters.ComputeSha256(text);
@@ -117,7 +117,7 @@ namespace HardwareInfo
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static string GetCodeVariantB(bool useFirst, bool useSecond, bool useThird, bool useFourth)
 			{
-				return CodeWriters.DecodeTextFirst(useFirst, useSecond, useThird, useFourth);
+				return CodeWriters.BuildEncodedDigest(useFirst, useSecond, useThird, useFourth);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

@@ -324,13 +324,13 @@ namespace HardwareInfo
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object InvokeFourFlagsPrimary(bool first, bool second, bool third, bool fourth)
 			{
-				return BuildStatusText(first, second, third, fourth);
+				return BuildSourceText(first, second, third, fourth);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object InvokeFourFlagsSecondary(bool first, bool second, bool third, bool fourth)
 			{
-				return DecodeTextAlternate(first, second, third, fourth);
+				return BuildEncodedDigest(first, second, third, fourth);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -456,7 +456,7 @@ namespace HardwareInfo
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object GetManagementSearchHelper()
 			{
-				return ReadSecondaryWmiValue();
+				return GetBiosSerial();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -498,7 +498,7 @@ namespace HardwareInfo
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object InvokeFourFlagsTertiary(bool first, bool second, bool third, bool fourth)
 			{
-				return BuildTertiaryText(first, second, third, fourth);
+				return BuildSourceText(first, second, third, fourth);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

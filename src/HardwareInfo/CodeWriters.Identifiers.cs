@@ -56,15 +56,6 @@ namespace HardwareInfo
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int AddToList(object list, object item) { return BclWrappers.AddToArrayList(list, item); }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static object GetMachineIdentity() { return GetFirstWmiValue(); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static object GetTempFolder() { return GetWmiPropertyValue(); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string GetEmptyText() { return GetSystemUuid(); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static object ReadSecondaryWmiValue() { return GetBiosSerial(); }
-
         /// <summary>
         /// The machine text: processor, adapter address, base board and physical disk, each only
         /// when its flag is set, always with the separators between them.
@@ -82,13 +73,6 @@ namespace HardwareInfo
             parts[6] = fourth ? GetPhysicalDiskSerial() : "";
             return string.Concat(parts);
         }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string BuildSummaryText(bool first, bool second, bool third, bool fourth) { return BuildSourceText(first, second, third, fourth); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object BuildStatusText(bool first, bool second, bool third, bool fourth) { return BuildSourceText(first, second, third, fourth); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object BuildTertiaryText(bool first, bool second, bool third, bool fourth) { return BuildSourceText(first, second, third, fourth); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static byte[] ComputeSha256(string text)
@@ -115,11 +99,6 @@ namespace HardwareInfo
                 fourth ? IdentifierGroup(GetPhysicalDiskSerial()) : "0000", separator,
                 IdentifierGroup(BuildSourceText(first, second, third, fourth)));
         }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string DecodeTextFirst(bool first, bool second, bool third, bool fourth) { return BuildEncodedDigest(first, second, third, fourth); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string DecodeTextAlternate(bool first, bool second, bool third, bool fourth) { return BuildEncodedDigest(first, second, third, fourth); }
 
         /// <summary>
         /// Stores this machine's groups for IsValidCode: the processor, every adapter address

@@ -74,7 +74,7 @@ namespace HardwareInfo
                     // The result is the machine key, the separator literal and the empty text
                     // joined in that order. If this throws, the cache keeps its previous value
                     // and, because the flag is still set, is never rebuilt.
-                    CachedText10 = string.Concat(GetMachineKey(), StringTable.Literals.GetString(990), GetEmptyText());
+                    CachedText10 = string.Concat(GetMachineKey(), StringTable.Literals.GetString(990), GetSystemUuid());
                 }
                 catch
                 {
@@ -125,9 +125,8 @@ namespace HardwareInfo
         {
             if (!CachedFlag12)
             {
-                // The cast is evaluated once and its result, including null, is cached; later
-                // calls never query again.
-                CachedText12 = (string)GetMachineIdentity();
+                // The query runs once and its result is cached; later calls never query again.
+                CachedText12 = GetFirstWmiValue();
                 CachedFlag12 = true;
             }
             return CachedText12;
@@ -184,7 +183,7 @@ namespace HardwareInfo
         {
             if (!CachedFlag13)
             {
-                CachedText13 = (string)GetTempFolder();
+                CachedText13 = GetWmiPropertyValue();
                 CachedFlag13 = true;
             }
             return CachedText13;

@@ -67,7 +67,7 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object BuildFeatures(bool v1, bool v2, bool v3, bool v4)
         {
-            return HardwareInfo.CodeWriters.DecodeTextAlternate(v1, v2, v3, v4);
+            return HardwareInfo.CodeWriters.BuildEncodedDigest(v1, v2, v3, v4);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -127,9 +127,9 @@ public class LicenseManagerTests
     [Fact]
     public void BuildFeatureCodePassesTheFlagsReordered()
     {
-        Assert.Equal(CodeWriters.DecodeTextAlternate(false, false, true, false), LicenseManager2.BuildFeatureCode(true, false, false, false));
-        Assert.Equal(CodeWriters.DecodeTextAlternate(true, false, false, false), LicenseManager2.BuildFeatureCode(false, true, false, false));
-        Assert.Equal(CodeWriters.DecodeTextAlternate(false, false, false, true), LicenseManager2.BuildFeatureCode(false, false, true, false));
-        Assert.Equal(CodeWriters.DecodeTextAlternate(false, true, false, false), LicenseManager2.BuildFeatureCode(false, false, false, true));
+        Assert.Equal(CodeWriters.BuildEncodedDigest(false, false, true, false), LicenseManager2.BuildFeatureCode(true, false, false, false));
+        Assert.Equal(CodeWriters.BuildEncodedDigest(true, false, false, false), LicenseManager2.BuildFeatureCode(false, true, false, false));
+        Assert.Equal(CodeWriters.BuildEncodedDigest(false, false, false, true), LicenseManager2.BuildFeatureCode(false, false, true, false));
+        Assert.Equal(CodeWriters.BuildEncodedDigest(false, true, false, false), LicenseManager2.BuildFeatureCode(false, false, false, true));
     }
 }
