@@ -412,7 +412,7 @@ namespace HardwareInfo
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object GetEncodingHelper()
+			internal static object ReadBaseBoardSerial()
 			{
 				return GetBaseBoardSerial();
 			}
@@ -454,9 +454,9 @@ namespace HardwareInfo
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object GetManagementSearchHelper()
+			internal static object ReadMediaSerial()
 			{
-				return GetBiosSerial();
+				return GetMediaSerial();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

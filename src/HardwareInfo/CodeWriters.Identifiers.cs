@@ -66,9 +66,9 @@ namespace HardwareInfo
             string[] parts = new string[7];
             parts[0] = first ? GetProcessorId() : "";
             parts[1] = StringTable.Literals.GetString(990);
-            parts[2] = second ? GetMotherboardSerial() : "";
+            parts[2] = second ? GetAdapterAddress() : "";
             parts[3] = StringTable.Literals.GetString(990);
-            parts[4] = third ? (string)BclWrappers.GetEncodingHelper() : "";
+            parts[4] = third ? (string)BclWrappers.ReadBaseBoardSerial() : "";
             parts[5] = StringTable.Literals.GetString(990);
             parts[6] = fourth ? GetPhysicalDiskSerial() : "";
             return string.Concat(parts);
@@ -94,8 +94,8 @@ namespace HardwareInfo
             string separator = StringTable.Literals.GetString(990);
             return string.Concat(
                 first ? IdentifierGroup(GetProcessorId()) : "0000", separator,
-                second ? IdentifierGroup(GetMotherboardSerial()) : "0000", separator,
-                third ? IdentifierGroup(BclWrappers.GetEncodingHelper()) : "0000", separator,
+                second ? IdentifierGroup(GetAdapterAddress()) : "0000", separator,
+                third ? IdentifierGroup(BclWrappers.ReadBaseBoardSerial()) : "0000", separator,
                 fourth ? IdentifierGroup(GetPhysicalDiskSerial()) : "0000", separator,
                 IdentifierGroup(BuildSourceText(first, second, third, fourth)));
         }
@@ -110,16 +110,16 @@ namespace HardwareInfo
         {
             BclWrappers.CachedTextOne = IdentifierGroup(GetProcessorId());
             BclWrappers.CollectedValues = new ArrayList();
-            AddToList(BclWrappers.CollectedValues, IdentifierGroup(GetMotherboardSerial()));
+            AddToList(BclWrappers.CollectedValues, IdentifierGroup(GetAdapterAddress()));
             foreach (string address in AdapterInfoReader.GetAdapterAddresses())
             {
                 AddToList(BclWrappers.CollectedValues, IdentifierGroup(address));
             }
-            BclWrappers.BoardTag = IdentifierGroup(BclWrappers.GetEncodingHelper());
+            BclWrappers.BoardTag = IdentifierGroup(BclWrappers.ReadBaseBoardSerial());
             BclWrappers.QUbb1jdiav = new ArrayList();
             AddToList(BclWrappers.QUbb1jdiav, IdentifierGroup(GetPhysicalDiskSerial()));
-            AddToList(BclWrappers.QUbb1jdiav, IdentifierGroup(BclWrappers.GetManagementSearchHelper()));
-            AddToList(BclWrappers.QUbb1jdiav, IdentifierGroup(GetMachineGuid()));
+            AddToList(BclWrappers.QUbb1jdiav, IdentifierGroup(BclWrappers.ReadMediaSerial()));
+            AddToList(BclWrappers.QUbb1jdiav, IdentifierGroup(GetDriveSerial()));
         }
 
         /// <summary>

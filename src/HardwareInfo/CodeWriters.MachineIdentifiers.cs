@@ -5,7 +5,7 @@ namespace HardwareInfo
     internal sealed partial class CodeWriters
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string GetMotherboardSerial()
+        private static string GetAdapterAddress()
         {
             if (!CachedFlag09)
             {
@@ -65,16 +65,16 @@ namespace HardwareInfo
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string GetRegistryValue()
+        private static string GetMachineKeyAndAddress()
         {
             if (!CachedFlag10)
             {
                 try
                 {
-                    // The result is the machine key, the separator literal and the empty text
+                    // The result is the machine key, the separator literal and the adapter address
                     // joined in that order. If this throws, the cache keeps its previous value
                     // and, because the flag is still set, is never rebuilt.
-                    CachedText10 = string.Concat(GetMachineKey(), StringTable.Literals.GetString(990), GetSystemUuid());
+                    CachedText10 = string.Concat(GetMachineKey(), StringTable.Literals.GetString(990), GetWmiAdapterAddress());
                 }
                 catch
                 {
@@ -126,14 +126,14 @@ namespace HardwareInfo
             if (!CachedFlag12)
             {
                 // The query runs once and its result is cached; later calls never query again.
-                CachedText12 = GetFirstWmiValue();
+                CachedText12 = QueryMachineKey();
                 CachedFlag12 = true;
             }
             return CachedText12;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string GetFirstWmiValue()
+        private static string QueryMachineKey()
         {
             try
             {
@@ -183,14 +183,14 @@ namespace HardwareInfo
         {
             if (!CachedFlag13)
             {
-                CachedText13 = GetWmiPropertyValue();
+                CachedText13 = QueryProductId();
                 CachedFlag13 = true;
             }
             return CachedText13;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string GetWmiPropertyValue()
+        private static string QueryProductId()
         {
             try
             {

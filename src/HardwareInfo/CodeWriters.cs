@@ -156,7 +156,7 @@ namespace HardwareInfo
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string GetMachineGuid()
+        private static string GetDriveSerial()
         {
             // Unlike the WMI readers, the work here is delegated and only its failure is handled
             // here.
@@ -178,7 +178,7 @@ namespace HardwareInfo
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string GetBiosSerial()
+        private static string GetMediaSerial()
         {
             if (CachedFlag05)
             {
@@ -419,7 +419,7 @@ namespace HardwareInfo
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string GetSystemUuid()
+        private static string GetWmiAdapterAddress()
         {
             // The flag is set after the attempt, so a failed query is not repeated and returns
             // whatever CachedText08 holds.
@@ -427,7 +427,7 @@ namespace HardwareInfo
             {
                 try
                 {
-                    string uuid = string.Empty;
+                    string address = string.Empty;
                     ManagementClass source = new ManagementClass((string)LookupString(1492));
                     ManagementObjectCollection instances = (ManagementObjectCollection)GetManagementInstances(source);
                     ManagementObjectCollection.ManagementObjectEnumerator items = (ManagementObjectCollection.ManagementObjectEnumerator)GetCollectionEnumerator(instances);
@@ -437,7 +437,7 @@ namespace HardwareInfo
                         {
                             ManagementObject item = (ManagementObject)GetCurrentItem(items);
                             // The loop stops once a value has been taken from one item.
-                            if (!AreEqual(uuid, string.Empty))
+                            if (!AreEqual(address, string.Empty))
                             {
                                 break;
                             }
@@ -449,9 +449,9 @@ namespace HardwareInfo
                                     && (bool)item[(string)LookupString(1562)]
                                     && item[(string)LookupString(1584)] != null)
                                 {
-                                    uuid = item[(string)LookupString(1584)].ToString();
+                                    address = item[(string)LookupString(1584)].ToString();
                                     // One substring is removed from the value before it is cached.
-                                    uuid = (string)ReplaceText(uuid, LookupString(1608), "");
+                                    address = (string)ReplaceText(address, LookupString(1608), "");
                                 }
                             }
                             catch
@@ -468,7 +468,7 @@ namespace HardwareInfo
                     }
                     // An empty text is cached when no item qualified, and this line is skipped
                     // when the query itself throws.
-                    CachedText08 = uuid;
+                    CachedText08 = address;
                 }
                 catch
                 {
