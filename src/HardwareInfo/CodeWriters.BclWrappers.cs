@@ -143,7 +143,7 @@ namespace HardwareInfo
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public static void DrawIcon2(Icon icon, Graphics graphics)
+			public static void DrawIcon(Icon icon, Graphics graphics)
 			{
 				DrawIconOnGraphics(graphics, icon, 0, 0);
 			}

@@ -12,9 +12,9 @@ namespace HardwareInfo
 			public CompressedStream(IniLineReader reader)
 			{
 				sections = new ConfigSection();
-				values = new ArrayList();
+				fileComments = new ArrayList();
 
-				ParseLine(reader);
+				Parse(reader);
 			}
 
 			public ConfigSection Sections
@@ -24,18 +24,18 @@ namespace HardwareInfo
 
 			public void WriteTo(TextWriter writer)
 			{
-				var writer2 = new IndentingWriter(writer);
+				var iniWriter = new IndentingWriter(writer);
 
 				// File-level comments go out before any section so that a re-read puts them back
 				// in the same place.
-				foreach (string comment in values)
-					writer2.WriteIndented(comment);
+				foreach (string comment in fileComments)
+					iniWriter.WriteIndented(comment);
 
 				for (int i = 0; i < sections.Count; i++)
 				{
 					var section = sections.GetAt(i);
 
-					writer2.WriteNamedValue(section.Name, section.GetComment());
+					iniWriter.WriteNamedValue(section.Name, section.GetComment());
 
 					for (int j = 0; j < section.GetItemCount(); j++)
 					{
@@ -46,17 +46,17 @@ namespace HardwareInfo
 						switch (item.GetKind())
 						{
 							case IniTokenKind.Key:
-								writer2.WriteTaggedAttribute(item.Name, item.GetBody(), item.GetComment());
+								iniWriter.WriteTaggedAttribute(item.Name, item.GetBody(), item.GetComment());
 								break;
 
 							case IniTokenKind.Comment:
-								writer2.WriteIndented(item.GetComment());
+								iniWriter.WriteIndented(item.GetComment());
 								break;
 						}
 					}
 				}
 
-				writer2.CloseWriter();
+				iniWriter.CloseWriter();
 			}
 
 			public void Save(string path)
@@ -74,7 +74,7 @@ namespace HardwareInfo
 				}
 			}
 
-			void ParseLine(IniLineReader reader)
+			void Parse(IniLineReader reader)
 			{
 				// The end flag is cleared first so that reading starts even if this reader was
 				// used before.
@@ -114,7 +114,7 @@ namespace HardwareInfo
 							if (inSection)
 								section.AddComment(reader.GetCommentText());
 							else
-								values.Add(reader.GetCommentText());
+								fileComments.Add(reader.GetCommentText());
 							break;
 					}
 				}

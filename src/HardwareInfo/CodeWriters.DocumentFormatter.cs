@@ -24,14 +24,14 @@ namespace HardwareInfo
             public string FallbackPath { get; set; } = "";
 
             /// <summary>
-            /// The path relative to the folder of file_path; a path on another root is returned as
+            /// The path relative to the folder of filePath; a path on another root is returned as
             /// it is.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public static string ResolveRelativePath(string file_path, string path)
+            public static string ResolveRelativePath(string filePath, string path)
             {
                 char separator = Path.DirectorySeparatorChar;
-                string folder = Path.GetDirectoryName(Path.GetFullPath(file_path));
+                string folder = Path.GetDirectoryName(Path.GetFullPath(filePath));
                 string[] from = folder.TrimEnd(separator).Split(separator);
                 string[] to = Path.GetFullPath(Path.Combine(folder, path)).Split(separator);
                 int common = 0;

@@ -116,14 +116,14 @@ namespace HardwareInfo
         internal sealed partial class CompressedStream
         {
             private ConfigSection sections;
-            private ArrayList values;
+            private ArrayList fileComments;
 
             public CompressedStream(TextReader reader, ReadMode mode)
             {
                 sections = new ConfigSection();
-                values = new ArrayList();
+                fileComments = new ArrayList();
 
-                ParseLine(CreateLineReader(reader, mode));
+                Parse(CreateLineReader(reader, mode));
             }
         }
 

@@ -89,7 +89,7 @@ namespace HardwareInfo
             /// until set, so readers of GetComment must handle null.
             /// </summary>
             private CodeWriters.IniTokenKind kind = CodeWriters.IniTokenKind.Empty;
-            private string sectionName = "";
+            private string name = "";
             private string body = "";
             private string comment;
             [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
@@ -116,7 +116,7 @@ namespace HardwareInfo
             public string Name
             {
                 [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
-                get { return this.sectionName; }
+                get { return this.name; }
             }
             [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
             public string GetComment()
@@ -138,7 +138,7 @@ namespace HardwareInfo
             {
                 // The constructor stores its arguments as given, so a null name or value replaces
                 // the empty-string defaults.
-                this.sectionName = name;
+                this.name = name;
                 this.body = value;
                 this.kind = kind;
                 this.comment = comment;

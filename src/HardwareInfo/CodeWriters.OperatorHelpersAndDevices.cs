@@ -10,18 +10,17 @@ namespace HardwareInfo
         private sealed partial class OperatorHelpers
         {
             /// <summary>
-            /// Despite its name, this returns the inverse of value modulo modulus via the extended
-            /// Euclidean algorithm. It throws ArithmeticException when value and modulus are not
-            /// coprime.
+            /// Returns the inverse of value modulo modulus via the extended Euclidean algorithm. It
+            /// throws ArithmeticException when value and modulus are not coprime.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public static BigNumber ModularPower(BigNumber value, BigNumber modulus)
+            public static BigNumber ModularInverse(BigNumber value, BigNumber modulus)
             {
                 // A one-digit modulus goes to the single-digit routine, so the loop below only
                 // ever runs on multi-digit moduli.
                 if (modulus.Length == 1u)
                 {
-                    return (BigNumber)ModularPowerDigit(value, modulus.Digits[0]);
+                    return ModularInverseDigit(value, modulus.Digits[0]);
                 }
                 // Only the last two Bezout coefficients are kept. They are rotated each round, and
                 // coefficients[1] starts at 1 so the first real update builds on the identity.
@@ -197,10 +196,10 @@ namespace HardwareInfo
 
             /// <summary>
             /// The inverse of value modulo a one-word modulus, by the same extended Euclid as
-            /// ModularPower; throws ArithmeticException when the two are not coprime.
+            /// ModularInverse; throws ArithmeticException when the two are not coprime.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static BigNumber ModularPowerDigit(BigNumber value, uint modulus)
+            internal static BigNumber ModularInverseDigit(BigNumber value, uint modulus)
             {
                 long previous = 0, current = 1;
                 long dividend = modulus, divisor = value % modulus;
@@ -285,7 +284,7 @@ namespace HardwareInfo
                         // with no separator.
                         for (int i = 0; i < info.AddressLength; i++)
                         {
-                            address = (string)ConcatStrings(address, info.Address[i].ToString((string)GetString2(996)));
+                            address = (string)ConcatStrings(address, info.Address[i].ToString((string)GetResourceString(996)));
                         }
                         FreeMemory(buffer);
                     }
@@ -349,7 +348,7 @@ namespace HardwareInfo
                 {
                 }
                 // If an exception occurs mid-walk, the adapters already read are still returned.
-                return (string[])ToArrayList(list);
+                return (string[])ToStringArray(list);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -383,7 +382,7 @@ namespace HardwareInfo
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static object GetString2(int id)
+            internal static object GetResourceString(int id)
             {
                 return StringTable.Literals.GetString(id);
             }
@@ -431,7 +430,7 @@ namespace HardwareInfo
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static object ToArrayList(object list)
+            internal static object ToStringArray(object list)
             {
                 return ((List<string>)list).ToArray();
             }

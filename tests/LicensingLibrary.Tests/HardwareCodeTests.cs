@@ -68,13 +68,13 @@ public class HardwareCodeTests
     }
 
     [Fact]
-    public void DrawIcon2DrawsAtTheOrigin()
+    public void DrawIconDrawsAtTheOrigin()
     {
         using (Bitmap bitmap = new Bitmap(48, 48))
         {
             using (Graphics graphics = Graphics.FromImage(bitmap))
             {
-                BclWrappers.DrawIcon2(SystemIcons.Error, graphics);
+                BclWrappers.DrawIcon(SystemIcons.Error, graphics);
             }
             Assert.NotEqual(0, bitmap.GetPixel(16, 16).A);
             Assert.Equal(0, bitmap.GetPixel(47, 47).A);

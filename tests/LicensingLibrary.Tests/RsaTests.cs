@@ -31,7 +31,7 @@ public class RsaTests
 
     private static object Inverse(uint value, string modulus)
     {
-        MethodInfo method = typeof(CodeWriters).GetNestedType("OperatorHelpers", BindingFlags.NonPublic).GetMethod("ModularPower");
+        MethodInfo method = typeof(CodeWriters).GetNestedType("OperatorHelpers", BindingFlags.NonPublic).GetMethod("ModularInverse");
         CodeWriters.BigNumber big = new CodeWriters.BigNumber(System.Numerics.BigInteger.Parse(modulus).ToByteArray().Reverse().ToArray());
         return method.Invoke(null, new object[] { (CodeWriters.BigNumber)value, big });
     }
@@ -47,7 +47,7 @@ public class RsaTests
     }
 
     [Fact]
-    public void ModularPowerGivesTheInverse()
+    public void ModularInverseGivesTheInverse()
     {
         Assert.Equal(new byte[] { 5 }, ((CodeWriters.BigNumber)Inverse(3, "7")).GetBytes());
 
@@ -59,7 +59,7 @@ public class RsaTests
     }
 
     [Fact]
-    public void ModularPowerThrowsWhenNotCoprime()
+    public void ModularInverseThrowsWhenNotCoprime()
     {
         TargetInvocationException e = Assert.Throws<TargetInvocationException>(() => Inverse(4, "6"));
         Assert.IsType<ArithmeticException>(e.InnerException);
