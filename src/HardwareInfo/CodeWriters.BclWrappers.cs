@@ -129,8 +129,7 @@ namespace HardwareInfo
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public static string ToHexString(Color color)
 			{
-				byte red = color.R;
-				return (string)ConcatThreeStrings(red.ToString((string)LookupString(1632)), color.G.ToString((string)LookupString(1632)), color.B.ToString(ResourceStrings.StringLookup.GetString(1632)));
+				return (string)ConcatThreeStrings(color.R.ToString((string)LookupString(1632)), color.G.ToString((string)LookupString(1632)), color.B.ToString(ResourceStrings.StringLookup.GetString(1632)));
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

@@ -253,7 +253,7 @@ namespace HardwareInfo
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			protected override void Dispose(bool disposing)
 			{
-				privateExponent = (inverseQ = (primeExponentQ = (primeExponentP = (primeQ = (primeP = (publicExponent = (modulus = null)))))));
+				privateExponent = inverseQ = primeExponentQ = primeExponentP = primeQ = primeP = publicExponent = modulus = null;
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

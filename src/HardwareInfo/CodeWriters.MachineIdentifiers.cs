@@ -16,7 +16,6 @@ namespace HardwareInfo
                     // string; any non-empty address is cached as it is.
                     if (text.Length == 0)
                     {
-                        text = string.Empty;
                         using (ManagementClass managementClass = new ManagementClass(StringTable.Literals.GetString(1492)))
                         using (ManagementObjectCollection instances = managementClass.GetInstances())
                         foreach (ManagementObject item in instances)
@@ -57,10 +56,6 @@ namespace HardwareInfo
                 // the process lifetime.
                 CachedFlag09 = true;
             }
-            if (CachedText09 == string.Empty)
-            {
-                CachedText09 = "";
-            }
             return CachedText09;
         }
 
@@ -80,10 +75,6 @@ namespace HardwareInfo
                 {
                 }
                 CachedFlag10 = true;
-            }
-            if (CachedText10 == string.Empty)
-            {
-                CachedText10 = "";
             }
             return CachedText10;
         }
@@ -112,10 +103,6 @@ namespace HardwareInfo
                 {
                 }
                 CachedFlag11 = true;
-            }
-            if (CachedText11 == string.Empty)
-            {
-                CachedText11 = "";
             }
             return CachedText11;
         }
@@ -165,10 +152,6 @@ namespace HardwareInfo
                     catch
                     {
                     }
-                }
-                if (text == string.Empty)
-                {
-                    text = "";
                 }
                 return text;
             }
@@ -222,10 +205,6 @@ namespace HardwareInfo
                     {
                     }
                 }
-                if (text == string.Empty)
-                {
-                    text = "";
-                }
                 return text;
             }
             catch
@@ -278,10 +257,6 @@ namespace HardwareInfo
                     catch
                     {
                     }
-                }
-                if (text == string.Empty)
-                {
-                    text = "";
                 }
                 return text;
             }

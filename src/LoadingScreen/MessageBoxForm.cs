@@ -74,7 +74,7 @@ namespace LoadingScreen
 			//
 			// label2
 			//
-			label2.Anchor = label2.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right | AnchorStyles.Bottom;
+			label2.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right | AnchorStyles.Bottom;
 			label2.BackColor = System.Drawing.Color.Transparent;
 			label2.Location = new System.Drawing.Point(8, 32);
 			label2.Name = StringTable.Literals.GetString(14058);
