@@ -29,13 +29,13 @@ namespace HardwareInfo
 				// File-level comments go out before any section so that a re-read puts them back
 				// in the same place.
 				foreach (string comment in fileComments)
-					iniWriter.WriteIndented(comment);
+					iniWriter.WriteComment(comment);
 
 				for (int i = 0; i < sections.Count; i++)
 				{
 					var section = sections.GetAt(i);
 
-					iniWriter.WriteNamedValue(section.Name, section.GetComment());
+					iniWriter.WriteSection(section.Name, section.GetComment());
 
 					for (int j = 0; j < section.GetItemCount(); j++)
 					{
@@ -46,11 +46,11 @@ namespace HardwareInfo
 						switch (item.GetKind())
 						{
 							case IniTokenKind.Key:
-								iniWriter.WriteTaggedAttribute(item.Name, item.GetBody(), item.GetComment());
+								iniWriter.WriteKey(item.Name, item.GetBody(), item.GetComment());
 								break;
 
 							case IniTokenKind.Comment:
-								iniWriter.WriteIndented(item.GetComment());
+								iniWriter.WriteComment(item.GetComment());
 								break;
 						}
 					}

@@ -20,17 +20,17 @@ namespace HardwareInfo
             [MethodImpl(MethodImplOptions.NoInlining)]
             public override string ToString() { return innerWriter.ToString(); }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public void WriteEnclosed(string name) { ThrowIfClosed(); this.state = WriterState.Section; WriteLine(LookupString(3292) + name + LookupString(3298)); }
+            public void WriteSection(string name) { ThrowIfClosed(); this.state = WriterState.Section; WriteLine(LookupString(3292) + name + LookupString(3298)); }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public void WriteNamedValue(string name, string comment) { ThrowIfClosed(); this.state = WriterState.Section; WriteLine(string.Concat(LookupString(3292), name, LookupString(3298), FormatValue(comment))); }
+            public void WriteSection(string name, string comment) { ThrowIfClosed(); this.state = WriterState.Section; WriteLine(string.Concat(LookupString(3292), name, LookupString(3298), FormatComment(comment))); }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public void WriteAttribute(string key, string value) { EnsureOpen(); WriteLine(string.Concat(key, LookupString(320), this.separatorChar, LookupString(320), QuoteIfNeeded(value))); }
+            public void WriteKey(string key, string value) { EnsureOpen(); WriteLine(string.Concat(key, LookupString(320), this.separatorChar, LookupString(320), QuoteIfNeeded(value))); }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public void WriteTaggedAttribute(string key, string value, string comment) { EnsureOpen(); WriteLine(string.Concat(key, StringTable.Literals.GetString(320), this.separatorChar, StringTable.Literals.GetString(320), QuoteIfNeeded(value), FormatValue(comment))); }
+            public void WriteKey(string key, string value, string comment) { EnsureOpen(); WriteLine(string.Concat(key, StringTable.Literals.GetString(320), this.separatorChar, StringTable.Literals.GetString(320), QuoteIfNeeded(value), FormatComment(comment))); }
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void WriteEmptyLine() { ThrowIfClosed(); if (this.state == WriterState.Start) this.state = WriterState.BeforeFirstSection; WriteLine(""); }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public void WriteIndented(string text) { ThrowIfClosed(); if (this.state == WriterState.Start) this.state = WriterState.BeforeFirstSection; if (text != null) WriteLine(string.Concat(this.indentChar, LookupString(320), text)); else WriteLine(""); }
+            public void WriteComment(string text) { ThrowIfClosed(); if (this.state == WriterState.Start) this.state = WriterState.BeforeFirstSection; if (text != null) WriteLine(string.Concat(this.commentChar, LookupString(320), text)); else WriteLine(""); }
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void Dispose() { this.Dispose(true); }
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -46,7 +46,7 @@ namespace HardwareInfo
             [MethodImpl(MethodImplOptions.NoInlining)]
             private void ThrowIfClosed() { if (this.state == WriterState.Closed) throw new InvalidOperationException((string)LookupString(3366)); }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private string FormatValue(string comment) { if (comment == null) return ""; object[] parts = new object[4]; parts[0] = StringTable.Literals.GetString(320); parts[1] = this.indentChar; parts[2] = StringTable.Literals.GetString(320); parts[3] = comment; return (string)ConcatArray(parts); }
+            private string FormatComment(string comment) { if (comment == null) return ""; object[] parts = new object[4]; parts[0] = StringTable.Literals.GetString(320); parts[1] = this.commentChar; parts[2] = StringTable.Literals.GetString(320); parts[3] = comment; return (string)ConcatArray(parts); }
             [MethodImpl(MethodImplOptions.NoInlining)]
             private void WritePending(string text) { innerWriter.Write(pendingLine.ToString() + text); }
             [MethodImpl(MethodImplOptions.NoInlining)]

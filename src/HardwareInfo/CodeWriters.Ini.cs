@@ -143,7 +143,7 @@ namespace HardwareInfo
 
             /// <summary>
             /// Reads the next entry, passing over blank lines; false at the end of the text. A line
-            /// is a comment when it starts with a section separator, a section when it starts with
+            /// is a comment when it starts with a comment separator, a section when it starts with
             /// '[', and otherwise a key up to the first pair separator.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -166,7 +166,7 @@ namespace HardwareInfo
 
                 string text = line.TrimStart();
                 this.columnNumber = line.Length - text.Length + 1;
-                if (Array.IndexOf(this.sectionSeparators, text[0]) >= 0)
+                if (Array.IndexOf(this.commentSeparators, text[0]) >= 0)
                 {
                     this.kind = CodeWriters.IniTokenKind.Comment;
                     this.SetComment(text.Substring(1));
@@ -203,7 +203,7 @@ namespace HardwareInfo
                     this.ReadTrailingComment(unquoted.Substring(quote + 1));
                     return true;
                 }
-                int comment = rest.IndexOfAny(this.sectionSeparators);
+                int comment = rest.IndexOfAny(this.commentSeparators);
                 this.AppendText(this.valueBuilder, comment < 0 ? rest : rest.Substring(0, comment));
                 this.ReadTrailingComment(comment < 0 ? "" : rest.Substring(comment));
                 return true;
@@ -212,7 +212,7 @@ namespace HardwareInfo
             [MethodImpl(MethodImplOptions.NoInlining)]
             private void ReadTrailingComment(string rest)
             {
-                int comment = rest.IndexOfAny(this.sectionSeparators);
+                int comment = rest.IndexOfAny(this.commentSeparators);
                 if (comment >= 0)
                 {
                     this.SetComment(rest.Substring(comment + 1));
@@ -260,7 +260,7 @@ namespace HardwareInfo
             private Stream baseStream;
             private WriterState state = WriterState.Start;
             private char separatorChar = '=';
-            private char indentChar = ';';
+            private char commentChar = ';';
             private bool quoteValues;
             private string lineSuffix;
             private StringBuilder pendingLine = new StringBuilder();

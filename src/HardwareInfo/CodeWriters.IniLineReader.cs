@@ -168,10 +168,10 @@ namespace HardwareInfo
             /// </summary>
             private bool trimming = true;
             /// <summary>
-            /// These separators are held but never consulted by the accessors: GetSectionSeparators
-            /// always returns an empty array and SetSectionSeparators ignores its argument.
+            /// These separators are held but never consulted by the accessors: GetCommentSeparators
+            /// always returns an empty array and SetCommentSeparators ignores its argument.
             /// </summary>
-            private char[] sectionSeparators = new char[1] { ';' };
+            private char[] commentSeparators = new char[1] { ';' };
             private char[] pairSeparators = new char[1] { '=' };
             public string Name
             {
@@ -330,12 +330,12 @@ namespace HardwareInfo
                 InvokeDispose(this, true);
             }
             [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
-            public char[] GetSectionSeparators()
+            public char[] GetCommentSeparators()
             {
                 return new char[0];
             }
             [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
-            public void SetSectionSeparators(
+            public void SetCommentSeparators(
                 char[] value)
             {
             }

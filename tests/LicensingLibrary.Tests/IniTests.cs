@@ -125,7 +125,7 @@ public class IniTests
 
         // A key before any section header has nowhere to go.
         IndentingWriter early = new IndentingWriter(new StringWriter());
-        Assert.Throws<InvalidOperationException>(() => early.WriteTaggedAttribute("k", "v", null));
+        Assert.Throws<InvalidOperationException>(() => early.WriteKey("k", "v", null));
     }
 
     [Fact]
