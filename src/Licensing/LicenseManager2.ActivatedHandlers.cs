@@ -13,16 +13,16 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void AddActivatedHandler(ActivatedHandler value)
         {
-            var v1 = activatedHandler;
-            var v2 = (ActivatedHandler)Delegate.Combine(v1, value);
-            var v3 = Interlocked.CompareExchange(ref activatedHandler, v2, v1);
+            var current = activatedHandler;
+            var updated = (ActivatedHandler)Delegate.Combine(current, value);
+            var seen = Interlocked.CompareExchange(ref activatedHandler, updated, current);
             // A different value back means another thread won the race; the list is rebuilt from
             // that newer value and tried again.
-            while (v3 != v1)
+            while (seen != current)
             {
-                v1 = v3;
-                v2 = (ActivatedHandler)Delegate.Combine(v1, value);
-                v3 = Interlocked.CompareExchange(ref activatedHandler, v2, v1);
+                current = seen;
+                updated = (ActivatedHandler)Delegate.Combine(current, value);
+                seen = Interlocked.CompareExchange(ref activatedHandler, updated, current);
             }
         }
 
@@ -33,14 +33,14 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RemoveActivatedHandler(ActivatedHandler value)
         {
-            var v1 = activatedHandler;
-            var v2 = (ActivatedHandler)Delegate.Remove(v1, value);
-            var v3 = Interlocked.CompareExchange(ref activatedHandler, v2, v1);
-            while (v3 != v1)
+            var current = activatedHandler;
+            var updated = (ActivatedHandler)Delegate.Remove(current, value);
+            var seen = Interlocked.CompareExchange(ref activatedHandler, updated, current);
+            while (seen != current)
             {
-                v1 = v3;
-                v2 = (ActivatedHandler)Delegate.Remove(v1, value);
-                v3 = Interlocked.CompareExchange(ref activatedHandler, v2, v1);
+                current = seen;
+                updated = (ActivatedHandler)Delegate.Remove(current, value);
+                seen = Interlocked.CompareExchange(ref activatedHandler, updated, current);
             }
         }
     }

@@ -13,14 +13,14 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void AddExpiredHandler(ExpiredHandler value)
         {
-            var v1 = expiredHandler;
-            var v2 = (ExpiredHandler)Delegate.Combine(v1, value);
-            var v3 = Interlocked.CompareExchange(ref expiredHandler, v2, v1);
-            while (v3 != v1)
+            var current = expiredHandler;
+            var updated = (ExpiredHandler)Delegate.Combine(current, value);
+            var seen = Interlocked.CompareExchange(ref expiredHandler, updated, current);
+            while (seen != current)
             {
-                v1 = v3;
-                v2 = (ExpiredHandler)Delegate.Combine(v1, value);
-                v3 = Interlocked.CompareExchange(ref expiredHandler, v2, v1);
+                current = seen;
+                updated = (ExpiredHandler)Delegate.Combine(current, value);
+                seen = Interlocked.CompareExchange(ref expiredHandler, updated, current);
             }
         }
     }

@@ -11,16 +11,16 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void AddErrorHandler(ErrorHandler value)
         {
-            var v1 = errorHandler;
-            var v2 = (ErrorHandler)CombineDelegates(v1, value);
-            var v3 = Interlocked.CompareExchange(ref errorHandler, v2, v1);
+            var current = errorHandler;
+            var updated = (ErrorHandler)CombineDelegates(current, value);
+            var seen = Interlocked.CompareExchange(ref errorHandler, updated, current);
             // If another thread replaced the list, the value it stored becomes the new base for
             // the next try.
-            while (v3 != v1)
+            while (seen != current)
             {
-                v1 = v3;
-                v2 = (ErrorHandler)CombineDelegates(v1, value);
-                v3 = Interlocked.CompareExchange(ref errorHandler, v2, v1);
+                current = seen;
+                updated = (ErrorHandler)CombineDelegates(current, value);
+                seen = Interlocked.CompareExchange(ref errorHandler, updated, current);
             }
         }
 
@@ -31,14 +31,14 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RemoveErrorHandler(ErrorHandler value)
         {
-            var v1 = errorHandler;
-            var v2 = (ErrorHandler)RemoveDelegate(v1, value);
-            var v3 = Interlocked.CompareExchange(ref errorHandler, v2, v1);
-            while (v3 != v1)
+            var current = errorHandler;
+            var updated = (ErrorHandler)RemoveDelegate(current, value);
+            var seen = Interlocked.CompareExchange(ref errorHandler, updated, current);
+            while (seen != current)
             {
-                v1 = v3;
-                v2 = (ErrorHandler)RemoveDelegate(v1, value);
-                v3 = Interlocked.CompareExchange(ref errorHandler, v2, v1);
+                current = seen;
+                updated = (ErrorHandler)RemoveDelegate(current, value);
+                seen = Interlocked.CompareExchange(ref errorHandler, updated, current);
             }
         }
     }

@@ -65,9 +65,9 @@ namespace Licensing
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object BuildFeatures(bool v1, bool v2, bool v3, bool v4)
+        internal static object BuildFeatures(bool first, bool second, bool third, bool fourth)
         {
-            return HardwareInfo.CodeWriters.BuildEncodedDigest(v1, v2, v3, v4);
+            return HardwareInfo.CodeWriters.BuildEncodedDigest(first, second, third, fourth);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -80,9 +80,9 @@ namespace Licensing
         /// The number is an index into the string table.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetProtectedString(int v)
+        internal static object GetProtectedString(int id)
         {
-            return StringTable.Literals.GetString(v);
+            return StringTable.Literals.GetString(id);
         }
     }
 }

@@ -12,16 +12,16 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void AddValidatedHandler(ValidatedHandler value)
         {
-            var v1 = validatedHandler;
-            var v2 = (ValidatedHandler)CombineDelegates(v1, value);
-            var v3 = Interlocked.CompareExchange(ref validatedHandler, v2, v1);
+            var current = validatedHandler;
+            var updated = (ValidatedHandler)CombineDelegates(current, value);
+            var seen = Interlocked.CompareExchange(ref validatedHandler, updated, current);
             // Repeats until the swap succeeds against the value it was built from, so concurrent
             // subscriptions are all kept.
-            while (v3 != v1)
+            while (seen != current)
             {
-                v1 = v3;
-                v2 = (ValidatedHandler)CombineDelegates(v1, value);
-                v3 = Interlocked.CompareExchange(ref validatedHandler, v2, v1);
+                current = seen;
+                updated = (ValidatedHandler)CombineDelegates(current, value);
+                seen = Interlocked.CompareExchange(ref validatedHandler, updated, current);
             }
         }
 
@@ -31,14 +31,14 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RemoveValidatedHandler(ValidatedHandler value)
         {
-            var v1 = validatedHandler;
-            var v2 = (ValidatedHandler)RemoveDelegate(v1, value);
-            var v3 = Interlocked.CompareExchange(ref validatedHandler, v2, v1);
-            while (v3 != v1)
+            var current = validatedHandler;
+            var updated = (ValidatedHandler)RemoveDelegate(current, value);
+            var seen = Interlocked.CompareExchange(ref validatedHandler, updated, current);
+            while (seen != current)
             {
-                v1 = v3;
-                v2 = (ValidatedHandler)RemoveDelegate(v1, value);
-                v3 = Interlocked.CompareExchange(ref validatedHandler, v2, v1);
+                current = seen;
+                updated = (ValidatedHandler)RemoveDelegate(current, value);
+                seen = Interlocked.CompareExchange(ref validatedHandler, updated, current);
             }
         }
     }
