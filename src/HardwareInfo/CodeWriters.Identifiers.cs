@@ -8,10 +8,13 @@ namespace HardwareInfo
     internal sealed partial class CodeWriters
     {
         // Each reader's flag is set once its query has been tried; its text is what the query gave.
-        private static bool CachedFlag03, CachedFlag04, CachedFlag05, CachedFlag06, CachedFlag07, CachedFlag08;
-        private static bool CachedFlag09, CachedFlag10, CachedFlag11, CachedFlag12, CachedFlag13, CachedFlag14;
-        private static string CachedText03, CachedText04, CachedText05, CachedText06, CachedText07, CachedText08;
-        private static string CachedText09, CachedText10, CachedText11, CachedText12, CachedText13, CachedText14;
+        private static bool PhysicalDiskSerialRead, DriveSerialRead, MediaSerialRead, BaseBoardSerialRead;
+        private static bool ProcessorIdRead, WmiAdapterAddressRead, AdapterAddressRead, MachineKeyAndAddressRead;
+        private static bool CombinedIdentifierRead, MachineKeyRead, ProductIdRead, UuidRead;
+        private static string CachedPhysicalDiskSerial, CachedDriveSerial, CachedMediaSerial, CachedBaseBoardSerial;
+        private static string CachedProcessorId, CachedWmiAdapterAddress, CachedAdapterAddress;
+        private static string CachedMachineKeyAndAddress, CachedCombinedIdentifier, CachedMachineKey, CachedProductId;
+        private static string CachedUuid;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object LookupString(int id) { return StringTable.Literals.GetString(id); }

@@ -7,7 +7,7 @@ namespace HardwareInfo
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static string GetAdapterAddress()
         {
-            if (!CachedFlag09)
+            if (!AdapterAddressRead)
             {
                 try
                 {
@@ -47,42 +47,42 @@ namespace HardwareInfo
                     }
                     // If anything above throws, this assignment is skipped and the cached text
                     // keeps its previous value.
-                    CachedText09 = text;
+                    CachedAdapterAddress = text;
                 }
                 catch
                 {
                 }
                 // The flag is set even after a failure, so a failed lookup is never retried during
                 // the process lifetime.
-                CachedFlag09 = true;
+                AdapterAddressRead = true;
             }
-            return CachedText09;
+            return CachedAdapterAddress;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static string GetMachineKeyAndAddress()
         {
-            if (!CachedFlag10)
+            if (!MachineKeyAndAddressRead)
             {
                 try
                 {
                     // The result is the machine key, the separator literal and the adapter address
                     // joined in that order. If this throws, the cache keeps its previous value
                     // and, because the flag is still set, is never rebuilt.
-                    CachedText10 = string.Concat(GetMachineKey(), StringTable.Literals.GetString(990), GetWmiAdapterAddress());
+                    CachedMachineKeyAndAddress = string.Concat(GetMachineKey(), StringTable.Literals.GetString(990), GetWmiAdapterAddress());
                 }
                 catch
                 {
                 }
-                CachedFlag10 = true;
+                MachineKeyAndAddressRead = true;
             }
-            return CachedText10;
+            return CachedMachineKeyAndAddress;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static string GetCombinedIdentifier()
         {
-            if (!CachedFlag11)
+            if (!CombinedIdentifierRead)
             {
                 try
                 {
@@ -97,26 +97,26 @@ namespace HardwareInfo
                     parts[4] = GetCachedUuid();
                     // An empty part still leaves both separators in place, so the number of
                     // separators stays the same.
-                    CachedText11 = string.Concat(parts);
+                    CachedCombinedIdentifier = string.Concat(parts);
                 }
                 catch
                 {
                 }
-                CachedFlag11 = true;
+                CombinedIdentifierRead = true;
             }
-            return CachedText11;
+            return CachedCombinedIdentifier;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static string GetMachineKey()
         {
-            if (!CachedFlag12)
+            if (!MachineKeyRead)
             {
                 // The query runs once and its result is cached; later calls never query again.
-                CachedText12 = QueryMachineKey();
-                CachedFlag12 = true;
+                CachedMachineKey = QueryMachineKey();
+                MachineKeyRead = true;
             }
-            return CachedText12;
+            return CachedMachineKey;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -164,12 +164,12 @@ namespace HardwareInfo
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static string GetProductId()
         {
-            if (!CachedFlag13)
+            if (!ProductIdRead)
             {
-                CachedText13 = QueryProductId();
-                CachedFlag13 = true;
+                CachedProductId = QueryProductId();
+                ProductIdRead = true;
             }
-            return CachedText13;
+            return CachedProductId;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -216,14 +216,14 @@ namespace HardwareInfo
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static string GetCachedUuid()
         {
-            if (!CachedFlag14)
+            if (!UuidRead)
             {
                 // Whatever QueryUuid returns, including an empty string on failure, is cached for
                 // the rest of the process.
-                CachedText14 = QueryUuid();
-                CachedFlag14 = true;
+                CachedUuid = QueryUuid();
+                UuidRead = true;
             }
-            return CachedText14;
+            return CachedUuid;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

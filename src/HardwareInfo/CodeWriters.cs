@@ -10,13 +10,13 @@ namespace HardwareInfo
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetPhysicalDiskSerial()
         {
-            if (CachedFlag03)
+            if (PhysicalDiskSerialRead)
             {
-                return CachedText03;
+                return CachedPhysicalDiskSerial;
             }
             // The flag is set before any query runs, so a failing or slow lookup is attempted only
             // once per process and later calls return the cached text.
-            CachedFlag03 = true;
+            PhysicalDiskSerialRead = true;
             try
             {
                 // Collects the names of drives whose own serial is unusable, so the second query
@@ -66,8 +66,8 @@ namespace HardwareInfo
                         }
                         // The first drive with a usable serial wins, and its trimmed value is
                         // cached and returned.
-                        CachedText03 = (string)TrimText(serial.ToString());
-                        return CachedText03;
+                        CachedPhysicalDiskSerial = (string)TrimText(serial.ToString());
+                        return CachedPhysicalDiskSerial;
                     }
                 }
                 finally
@@ -124,8 +124,8 @@ namespace HardwareInfo
                                 }
                                 // The trimmed serial also has one substring removed before it is
                                 // cached.
-                                CachedText03 = serial.ToString().Trim().Replace((string)LookupString(320), "");
-                                return CachedText03;
+                                CachedPhysicalDiskSerial = serial.ToString().Trim().Replace((string)LookupString(320), "");
+                                return CachedPhysicalDiskSerial;
                             }
                         }
                         finally
@@ -150,7 +150,7 @@ namespace HardwareInfo
             {
                 // Any WMI failure caches an empty text, so later calls return "" without querying
                 // again.
-                CachedText03 = "";
+                CachedPhysicalDiskSerial = "";
             }
             return "";
         }
@@ -160,32 +160,32 @@ namespace HardwareInfo
         {
             // Unlike the WMI readers, the work here is delegated and only its failure is handled
             // here.
-            if (!CachedFlag04)
+            if (!DriveSerialRead)
             {
-                CachedFlag04 = true;
+                DriveSerialRead = true;
                 try
                 {
-                    CachedText04 = DiskDeviceControl.ReadSerialNumber();
+                    CachedDriveSerial = DiskDeviceControl.ReadSerialNumber();
                 }
                 catch
                 {
                     // An exception caches a fixed fallback text from the string table in place of
                     // an empty one.
-                    CachedText04 = StringTable.Literals.GetString(1416);
+                    CachedDriveSerial = StringTable.Literals.GetString(1416);
                 }
             }
-            return CachedText04;
+            return CachedDriveSerial;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetMediaSerial()
         {
-            if (CachedFlag05)
+            if (MediaSerialRead)
             {
-                return CachedText05;
+                return CachedMediaSerial;
             }
             // The flag is set first, so a failure is not retried on later calls.
-            CachedFlag05 = true;
+            MediaSerialRead = true;
             try
             {
                 // Every drive that passes the filters is collected here, whatever its own serial
@@ -265,8 +265,8 @@ namespace HardwareInfo
                                     break;
                                 }
                                 // The trimmed serial is cached, so later calls skip both queries.
-                                CachedText05 = (string)TrimText(serial.ToString());
-                                return CachedText05;
+                                CachedMediaSerial = (string)TrimText(serial.ToString());
+                                return CachedMediaSerial;
                             }
                         }
                         finally
@@ -293,7 +293,7 @@ namespace HardwareInfo
             {
                 // A failure caches an empty text, and the method returns "" in every path that
                 // finds no serial.
-                CachedText05 = "";
+                CachedMediaSerial = "";
             }
             return "";
         }
@@ -302,7 +302,7 @@ namespace HardwareInfo
         private static string GetBaseBoardSerial()
         {
             // The flag is set only after the attempt, even when the attempt throws.
-            if (!CachedFlag06)
+            if (!BaseBoardSerialRead)
             {
                 try
                 {
@@ -347,14 +347,14 @@ namespace HardwareInfo
                     }
                     // This field is assigned only when the query succeeds, and it keeps its
                     // previous value when an exception is thrown.
-                    CachedText06 = serial;
+                    CachedBaseBoardSerial = serial;
                 }
                 catch
                 {
                 }
-                CachedFlag06 = true;
+                BaseBoardSerialRead = true;
             }
-            return CachedText06;
+            return CachedBaseBoardSerial;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -362,7 +362,7 @@ namespace HardwareInfo
         {
             // The result is cached with the flag set after assignment, so a failed lookup stores
             // an empty text and is not retried.
-            if (!CachedFlag07)
+            if (!ProcessorIdRead)
             {
                 string processorId = string.Empty;
                 try
@@ -412,18 +412,18 @@ namespace HardwareInfo
                 {
                 }
                 // An empty text is cached when no instance gave a value or the query threw.
-                CachedText07 = processorId;
-                CachedFlag07 = true;
+                CachedProcessorId = processorId;
+                ProcessorIdRead = true;
             }
-            return CachedText07;
+            return CachedProcessorId;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetWmiAdapterAddress()
         {
             // The flag is set after the attempt, so a failed query is not repeated and returns
-            // whatever CachedText08 holds.
-            if (!CachedFlag08)
+            // whatever CachedWmiAdapterAddress holds.
+            if (!WmiAdapterAddressRead)
             {
                 try
                 {
@@ -468,14 +468,14 @@ namespace HardwareInfo
                     }
                     // An empty text is cached when no item qualified, and this line is skipped
                     // when the query itself throws.
-                    CachedText08 = address;
+                    CachedWmiAdapterAddress = address;
                 }
                 catch
                 {
                 }
-                CachedFlag08 = true;
+                WmiAdapterAddressRead = true;
             }
-            return CachedText08;
+            return CachedWmiAdapterAddress;
         }
     }
 }
