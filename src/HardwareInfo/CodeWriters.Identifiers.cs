@@ -25,8 +25,6 @@ namespace HardwareInfo
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetWmiObjects(object searcher) { return BclWrappers.RunManagementQuery(searcher); }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetSearchResults(object searcher) { return GetWmiObjects(searcher); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetCollectionEnumerator(object collection) { return BclWrappers.GetManagementEnumerator(collection); }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetCurrentItem(object enumerator) { return BclWrappers.GetCurrentManagementObject(enumerator); }

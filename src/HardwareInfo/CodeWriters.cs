@@ -191,7 +191,7 @@ namespace HardwareInfo
                 // Every drive that passes the filters is collected here, whatever its own serial
                 // holds.
                 ArrayList names = new ArrayList();
-                ManagementObjectCollection.ManagementObjectEnumerator drives = (ManagementObjectCollection.ManagementObjectEnumerator)GetCollectionEnumerator(GetSearchResults(new ManagementObjectSearcher((string)LookupString(1192))));
+                ManagementObjectCollection.ManagementObjectEnumerator drives = (ManagementObjectCollection.ManagementObjectEnumerator)GetCollectionEnumerator(GetWmiObjects(new ManagementObjectSearcher((string)LookupString(1192))));
                 try
                 {
                     while (MoveNextItem(drives))
@@ -228,7 +228,7 @@ namespace HardwareInfo
 
                 // All collected names are looked up in this second query, and the first usable
                 // serial found is returned.
-                ManagementObjectCollection media = (ManagementObjectCollection)GetSearchResults(new ManagementObjectSearcher((string)LookupString(1336)));
+                ManagementObjectCollection media = (ManagementObjectCollection)GetWmiObjects(new ManagementObjectSearcher((string)LookupString(1336)));
                 IEnumerator nameEnumerator = (IEnumerator)GetListEnumerator(names);
                 try
                 {
